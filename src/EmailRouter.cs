@@ -26,11 +26,11 @@ namespace Cybevex.Router
         Guid m_RoutingOptionSubjectLine = new Guid("580C5529-5A20-4E2C-B80E-53563E62E1E5");
         Guid m_RoutingOptionAddressBcc = new Guid("345109CB-2216-4FEE-88B3-ABB78BBC3A73");
         /// <summary>
-        /// This id is the same as m_RoutingType, and the Reply To id below shares it too. The
-        /// dispatch in Route compares against these values.
+        /// This id is the same as m_RoutingType. The dispatch in Route compares against these
+        /// values.
         /// </summary>
         Guid m_RoutingOptionMhtBodyDocument = new Guid("230DD56C-0018-4D49-945E-5B6E5B08EAF6");        
-        Guid m_RoutingOptionReplyTo = new Guid("230DD56C-0018-4D49-945E-5B6E5B08EAF6"); 
+        Guid m_RoutingOptionReplyTo = new Guid("5D1E3A7B-9C42-4F6E-8B1A-2E7C4D9F0A63"); 
 
         public EmailRouter()
         {
@@ -71,7 +71,7 @@ namespace Cybevex.Router
                                         "Mht Body Document", 1,
                                         false);
             RegisterRoutingTypeAttribute(m_RoutingType,
-                                        m_RoutingOptionMhtBodyDocument,
+                                        m_RoutingOptionReplyTo,
                                         "Reply To",
                                         1,
                                         false);       

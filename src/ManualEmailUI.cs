@@ -103,6 +103,9 @@ namespace Cybevex.Router
                     msg.To.Add(txtSend.Text.Replace(";", ","));
                     msg.From = new MailAddress(m_EmailFrom);
                     msg.BodyEncoding = System.Text.Encoding.UTF8;
+                    // An empty body, as .NET's MailMessage has; Mono's is null, and its SmtpClient
+                    // then fails to send the attachment.
+                    msg.Body = string.Empty;
                 }
                 catch
                 {
@@ -149,6 +152,8 @@ namespace Cybevex.Router
 
                 Attachment attachFile = new Attachment(tempAttachment);
                 attachFile.ContentDisposition.FileName = "Documents.zip";
+                // Mono's SmtpClient writes the attachment's Name as its file name.
+                attachFile.Name = "Documents.zip";
                 msg.Attachments.Add(attachFile);
                 SmtpClient smtpMail = new SmtpClient();
                 try
