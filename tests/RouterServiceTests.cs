@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Configuration.Provider;
 using System.Linq;
 using Cybevex.Model;
@@ -19,6 +20,12 @@ namespace Cybevex.Router.Tests
             var job = Jobs.New("Letter.pdf");
             Assert.Equal(RouterResultType.NotProcessed, RouterService.DeliverDocument(ManualEmail, job).Result);
             Assert.IsType<ManualEmailUI>(RouterService.CustomUI(ManualEmail, job));
+        }
+
+        [Fact]
+        public void LoadingManualEmailWithoutEmailFromFails()
+        {
+            Assert.Throws<ProviderException>(() => new ManualEmailRouter().Initialize("ManualEmail", new NameValueCollection()));
         }
 
         [Fact]
