@@ -13,7 +13,7 @@ namespace Cybevex.Router
     /// </summary>
     public class RouterService
     {
-        static private RouterCollection m_Providers = null;
+        static private volatile RouterCollection m_Providers = null;
         static private object m_Lock = new object();
 
         private const string CONFIG_ROUTER_SECTION = "router";
@@ -30,8 +30,6 @@ namespace Cybevex.Router
         public static RouterResult DeliverDocument(Guid routerId, JobProperties properties)
         {
             LoadProviders();
-            // FindProvider returns null for an unknown id, so both dispatch methods then throw a
-            // NullReferenceException.
             return FindProvider(routerId).Route(properties);
         }
 
@@ -54,21 +52,24 @@ namespace Cybevex.Router
                         // Get a reference to the <router> section
                         RouterSection section = (RouterSection)WebConfigurationManager.GetSection(CONFIG_ROUTER_SECTION);
 
-                        // Load registered providers
-                        m_Providers = new RouterCollection();
+                        // Load registered providers, and publish them only once they are all
+                        // loaded, as other threads skip the lock when m_Providers is set.
+                        RouterCollection providers = new RouterCollection();
                         // A missing section leaves an empty collection, and it is cached, so no
                         // router is ever found.
                         if (section != null)
                         {
-                            ProvidersHelper.InstantiateProviders(section.Providers, m_Providers, typeof(RouterProvider));
+                            ProvidersHelper.InstantiateProviders(section.Providers, providers, typeof(RouterProvider));
                         }
+                        m_Providers = providers;
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Linear search that returns the first provider whose routing type id matches.
+        /// Linear search that returns the first provider whose routing type id matches, and throws
+        /// when none does.
         /// </summary>
         private static RouterProvider FindProvider(Guid routerId)
         {
@@ -80,7 +81,7 @@ namespace Cybevex.Router
                 }
             }
 
-            return null;
+            throw new ProviderException(String.Format("No router is configured for the routing type {0}.", routerId));
         }
     }
 }
