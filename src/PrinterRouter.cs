@@ -138,17 +138,17 @@ namespace Cybevex.Router
                     // not counted as duplicates.
                     if (d.Extension == ".doc" || d.Extension == ".docx")
                     {
-                        Aspose.Words.Document wordDocument = new Aspose.Words.Document(new MemoryStream(GetDocumentBinary(properties.UserGuid, d.DocumentId, d.Extension, properties.JobGuid)));
                         try
                         {
+                            Aspose.Words.Document wordDocument = new Aspose.Words.Document(new MemoryStream(GetDocumentBinary(properties.UserGuid, d.DocumentId, d.Extension, properties.JobGuid)));
                             wordDocument.Print(doc);
                         }
                         catch (Exception ex)
                         {
                             Message privateMessage = new Message("Printer Delivery: " + ex.Message + " (" + d.DisplayName + d.Extension + ")", MessageLevel.Warning);
                             properties.AddMessage(privateMessage);
-                            // A print failure marks the result Failed but the loop continues, so
-                            // the remaining documents are still printed.
+                            // A document that can't be loaded or printed marks the result Failed
+                            // but the loop continues, so the remaining documents are still printed.
                             result.Result = RouterResultType.Failed;
                         }
 
