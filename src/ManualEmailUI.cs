@@ -115,9 +115,14 @@ namespace Cybevex.Router
                 }
 
                 DocumentCollection documents = DocumentController.GetDocumentsByJobId(JobId, UserGuid);
+                if (documents.Count == 0)
+                {
+                    lblEmailSent.Text = "No documents to send";
+                    lblEmailSent.Visible = true;
+                    return;
+                }
 
-                // The zip file takes its name from the first document's id. This index throws if
-                // the job has no documents.
+                // The zip file takes its name from the first document's id.
                 string tempAttachment = GeneralFunctions.GetTempFolder() + documents[0].DocumentId.ToString() + ".zip";
                 FileStream newFile = File.Create(tempAttachment);
                 ZipOutputStream s = new ZipOutputStream(newFile);

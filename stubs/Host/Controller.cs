@@ -29,7 +29,9 @@ namespace Cybevex.Controller
 
         public static DocumentCollection GetDocumentsByJobId(Guid jobId, Guid userGuid)
         {
-            return s_Jobs[Tuple.Create(jobId, userGuid)];
+            // A job with no documents has none stored: an empty collection, as a query would give.
+            DocumentCollection documents;
+            return s_Jobs.TryGetValue(Tuple.Create(jobId, userGuid), out documents) ? documents : new DocumentCollection();
         }
 
         public static void Update(Guid documentId, string extension, Guid userGuid, byte[] binary)
