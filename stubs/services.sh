@@ -44,6 +44,8 @@ lpstat -p Office >/dev/null 2>&1 || lpadmin -p Office -E -v cups-pdf:/ -m drv://
 [ -f "$run/httpd.pid" ] && /usr/sbin/apache2 -f "$run/httpd.conf" -k stop 2>/dev/null || true
 pkill -f mod-mono-server4 || true
 sleep 1
+# The old httpd may still hold the port for a moment after it is told to stop.
+for i in $(seq 30); do curl -s -o /dev/null "http://127.0.0.1:$port/" || break; sleep 1; done
 rm -rf "$site" "$run"
 mkdir -p "$site/bin" "$run"
 cp -r "$root/example/." "$site/"
