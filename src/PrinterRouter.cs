@@ -44,11 +44,11 @@ namespace Cybevex.Router
 
         public override RouterResult Route(JobProperties properties)
         {
-            PrinterSettings doc = new PrinterSettings();
+            PrinterSettings printerSettings = new PrinterSettings();
 
             RouterResult result = new RouterResult();            
             result.Result = RouterResultType.Success;
-            System.Collections.Generic.List<Guid> docIDs = new System.Collections.Generic.List<Guid>();            
+            List<Guid> docIDs = new List<Guid>();            
 
             // Read printer settings
             string printerName = m_PrinterName;
@@ -79,26 +79,26 @@ namespace Cybevex.Router
                 }
             }
             
-            doc.PrinterName = printerName;
+            printerSettings.PrinterName = printerName;
             // The cast to short truncates, so a copies value above 32767 wraps to a different
             // number.
-            doc.Copies = (short)copies;
+            printerSettings.Copies = (short)copies;
             bool foundTray = false;
             // Duplex codes: 1 gives one-sided, 2 vertical, 3 horizontal; any other value,
             // including the unset 0, leaves the printer's default.
             switch (duplex)
             {
                 case 1:
-                    doc.Duplex = Duplex.Simplex;
+                    printerSettings.Duplex = Duplex.Simplex;
                     break;
                 case 2:
-                    doc.Duplex = Duplex.Vertical;
+                    printerSettings.Duplex = Duplex.Vertical;
                     break;
                 case 3:
-                    doc.Duplex = Duplex.Horizontal;
+                    printerSettings.Duplex = Duplex.Horizontal;
                     break;
                 default:
-                    doc.Duplex = Duplex.Default;
+                    printerSettings.Duplex = Duplex.Default;
                     break;
             }
             if (String.IsNullOrEmpty(trayName))
@@ -107,14 +107,14 @@ namespace Cybevex.Router
             }
             else
             {
-                foreach (PaperSource ps in doc.PaperSources)
+                foreach (PaperSource ps in printerSettings.PaperSources)
                 {
                     // Tray names are matched ignoring case; when none matches, the printer's
                     // default paper source stays in place and only an information message is
                     // added.
                     if (ps.SourceName.ToLower() == trayName.ToLower())
                     {
-                        doc.DefaultPageSettings.PaperSource = ps;
+                        printerSettings.DefaultPageSettings.PaperSource = ps;
                         foundTray = true;
                     }
                 }
@@ -141,7 +141,7 @@ namespace Cybevex.Router
                         try
                         {
                             Aspose.Words.Document wordDocument = new Aspose.Words.Document(new MemoryStream(GetDocumentBinary(properties.UserGuid, d.DocumentId, d.Extension, properties.JobGuid)));
-                            wordDocument.Print(doc);
+                            wordDocument.Print(printerSettings);
                         }
                         catch (Exception ex)
                         {
