@@ -125,7 +125,7 @@ namespace Cybevex.Router
                 // The zip file takes its name from the first document's id.
                 string tempAttachment = GeneralFunctions.GetTempFolder() + documents[0].DocumentId.ToString() + ".zip";
                 FileStream newFile = File.Create(tempAttachment);
-                ZipOutputStream s = new ZipOutputStream(newFile);
+                ZipOutputStream zipStream = new ZipOutputStream(newFile);
 
                 int i = 0;
                 foreach (Document document in documents)
@@ -146,13 +146,13 @@ namespace Cybevex.Router
 
                     ZipEntry entry = new ZipEntry(strFileName);
                     byte[] buffer = DocumentController.GetBinary(UserGuid, document.DocumentId, document.Extension, JobId);
-                    s.PutNextEntry(entry);
-                    s.Write(buffer, 0, buffer.Length);
+                    zipStream.PutNextEntry(entry);
+                    zipStream.Write(buffer, 0, buffer.Length);
                 }
                 // The zip must be finished and the file closed before it is attached, so the
                 // Attachment can read the complete file.
-                s.Finish();
-                s.Close();
+                zipStream.Finish();
+                zipStream.Close();
                 newFile.Close();
 
                 Attachment attachFile = new Attachment(tempAttachment);
