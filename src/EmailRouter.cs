@@ -179,7 +179,7 @@ namespace Cybevex.Router
                             msg = new MailMessage();
                         }
 
-                        msg.Subject = subjectLine.ToString();
+                        msg.Subject = subjectLine;
                         msg.From = new MailAddress(emailFrom);
                         
                         if (toEmails.Count > 0)
@@ -255,7 +255,7 @@ namespace Cybevex.Router
                         // Without an MHT body, all documents are attached, .mht ones included, and
                         // the body is sent as UTF-8 HTML.
                         System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage();
-                        msg.Subject = subjectLine.ToString();
+                        msg.Subject = subjectLine;
                         msg.Body = emailBody.ToString();
                         msg.From = new System.Net.Mail.MailAddress(emailFrom);
                         msg.IsBodyHtml = true;
